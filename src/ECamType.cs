@@ -1,0 +1,6 @@
+public enum ECamType
+{
+	PULLBACK,
+	BEHIND,
+	CIRCLE
+}

@@ -1,0 +1,6 @@
+public enum EObstacle
+{
+	Barrier,
+	Boost,
+	Pickups
+}

@@ -1,0 +1,7 @@
+public enum EStage
+{
+	INTRO,
+	PULLBACK,
+	RACING,
+	RESULTS
+}
