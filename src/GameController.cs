@@ -118,6 +118,8 @@ public class GameController : MonoBehaviour {
 
     void Update() {
 
+        tap = 0;
+        swipe = 0;
         switch (stage) {
         case EStage.INTRO:
             targetCheerVol = 1f;
@@ -169,6 +171,20 @@ public class GameController : MonoBehaviour {
             }
             break;
         case EStage.RACING:
+            // A press released within TAP_RADIUS taps the half of the screen it is on; a sideways
+            // drag past TAP_RADIUS swipes. Presses in the top band are ignored.
+            if (Input.GetMouseButtonDown(0)) {
+                tapPos = Input.mousePosition;
+                wasTapValid = tapPos.y < Screen.height - INACTIVE_TOP_BORDER;
+            }
+            if (wasTapValid && Mathf.Abs(Input.mousePosition.x - tapPos.x) > TAP_RADIUS) {
+                swipe = (int)Mathf.Sign(Input.mousePosition.x - tapPos.x);
+                wasTapValid = false;
+            } else if (wasTapValid && Input.GetMouseButtonUp(0)) {
+                tap = (Vector3.Distance(Input.mousePosition, tapPos) <= TAP_RADIUS ? (tapPos.x < Screen.width * 0.5f ? -1 : 1) : 0);
+                wasTapValid = false;
+            }
+
             if (Vehicle.player.onBurnoutActivate) {
                 AudioFacade.Instance.SetMusicVol(0.0f, 0f, 0.5f);
             }
@@ -185,6 +201,9 @@ public class GameController : MonoBehaviour {
             // coasts out its remaining speed.
             if (timeRemaining <= 0f && Vehicle.player.speed == 0) {
                 stage = EStage.RESULTS;
+                bool truckWasLocked = !PlayerData.isTruckUnlocked;
+                PlayerData.RecordDistance(Vehicle.player.distanceTraveled, PlayerData.playerVehicle);
+                if (truckWasLocked && PlayerData.isTruckUnlocked) MainScreen.combiJustUnlocked = true;
                 VehicleCam.Instance.camType = ECamType.CIRCLE;
                 AudioFacade.Instance.StartMusic("IngameLoop1", 1f, true, MUSIC_VOL);
                 Facades<FlowFacade>.Instance.FollowLink("Results");
@@ -222,7 +241,6 @@ public class GameController : MonoBehaviour {
 
         // True only on the frame where the whole-second ceiling of the remaining time changes.
         onSecond = Mathf.CeilToInt(timeRemaining) != prevSeconds;
-        prevSeconds = Mathf.CeilToInt(Instance.timeRemaining);
         if (onSecond) {
             // Plays a beep on each second change once under six seconds remain.
             if (timeRemaining < 6f) {
@@ -235,6 +253,7 @@ public class GameController : MonoBehaviour {
                 }
             }
         }
+        prevSeconds = Mathf.CeilToInt(Instance.timeRemaining);
 
         // Moves the crowd volume toward its target at one unit per second, clamped to 0..1.
         if (crowdCheer.volume != targetCheerVol) {

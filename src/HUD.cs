@@ -114,6 +114,8 @@ public class HUD : ScreenBase {
         if (!ready)
             return;
 
+        mainHudVisible = GameController.Instance.stage >= EStage.RACING;
+
         gui_distance.guiText = Mathf.Max(Vehicle.player.distanceTraveled, 0).ToString("000.00");
 
         gui_distanceRecord.guiText = (Vehicle.player.distanceTraveled > PlayerData.GetPersonalBest(PlayerData.playerVehicle)

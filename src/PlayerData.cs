@@ -30,6 +30,8 @@ public class PlayerData : MonoBehaviour
 			PlayerPrefs.SetFloat(BEST_DIST_KEY + "_" + vehicle, 0f);
 		}
 		
+		_records.Clear();
+		
 		// lock the truck again
 		PlayerPrefs.SetInt(TRUCK_CODE_ENTERED_KEY, 0);
 	}
