@@ -80,5 +80,9 @@ public class FrontEndTests : HostTest
         Assert.Contains("Pause", loaded);
         Assert.Equal(EStage.INTRO, game.stage);
         Assert.Equal(EVehicle.F1.ToString(), player.name);
+        System.Collections.Generic.List<TrackItem> items = TrackManager.Instance.items;
+        Assert.True(items.Count > 20);
+        Assert.DoesNotContain(items, a => items.Exists(b => b != a && b.track == a.track
+            && Vector3.Distance(a.transform.position, b.transform.position) < TrackItem.MIN_ITEM_GAP));
     }
 }

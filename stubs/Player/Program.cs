@@ -24,8 +24,9 @@ public static class Program
             {
                 Command(line.Trim());
             }
-            catch (FormatException e)
+            catch (Exception e)
             {
+                // As the engine does, a failure is logged and the game goes on.
                 Console.WriteLine(e.Message);
             }
         }
