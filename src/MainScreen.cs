@@ -97,7 +97,7 @@ public class MainScreen : ScreenBase
 	
 	void Update()
 	{
-		if (Input.GetKeyDown(KeyCode.Return))
+		if (Input.GetKeyDown(KeyCode.Return) && !PlayerData.isTruckUnlocked)
 		{
 			OnCodeEnterPressed();
 		}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class Pickup : TrackItem
 {
-	float randomRotation = Random.value * 360.0f;
+	float randomRotation;
 	bool _collected;
 	public Obstacle parentTIO;
 	public Transform model;
@@ -10,6 +10,7 @@ public class Pickup : TrackItem
 	
 	void Awake()
 	{
+		randomRotation = Random.value * 360.0f;
 		collisionRadiusSquared = Obstacle.COLLISION_RADIUS_SQUARED;
 	}
 	

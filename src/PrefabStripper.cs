@@ -28,7 +28,9 @@ public class PrefabStripper : MonoBehaviour {
 		{
 			if(meshRenderers[i] == null) continue;
 			
-			meshRenderers[i].bounds.extents.Set(1, 1, 1);
+			Bounds bounds = meshRenderers[i].bounds;
+			bounds.extents = Vector3.one;
+			meshRenderers[i].bounds = bounds;
 		}
 		meshRenderers = null;
 		

@@ -35,6 +35,9 @@ public class FrontEndTests : HostTest
         Assert.Contains("[tracking] UnlockedCode", right);
         Assert.Contains("PopupTitle: Truck unlocked!", right);
         Assert.Contains("Truck", right);
+
+        // Enter does nothing once the truck is unlocked.
+        Assert.DoesNotContain("[tracking] UnlockedCode", Run("click OK", "key Return", "wait 1"));
     }
 
     [Fact]

@@ -23,7 +23,7 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Bounds bounds;
+        public Bounds bounds { get; set; }
     }
 
     public class Collider : Component
