@@ -24,7 +24,7 @@ public class GameController : MonoBehaviour {
     public const float NOSE_TO_WHEEL				= 0.047f;
     public const float BARRIER_FLASH_FREQ			= 1f;
     public const float TAP_RADIUS					= 10f;
-    public const float VEHICLE_COLLISION_TIMEOUT	= 0f;
+    public const float X_OFFSET_THRESHOLD		= 0f;
     public const float ASD = 0f;
 
     public static GameController Instance = null;
@@ -369,7 +369,7 @@ public class GameController : MonoBehaviour {
 		// Skips the pair if either vehicle has a negative timeSinceLastCollision, if they are on
 		// different tracks, or if both are offset sideways.
 		if (vehicle1.timeSinceLastCollision < 0 || vehicle2.timeSinceLastCollision < 0 || vehicle1.track != vehicle2.track
-			 || Mathf.Abs(vehicle1.normXOffset) > VEHICLE_COLLISION_TIMEOUT && Mathf.Abs(vehicle2.normXOffset) > VEHICLE_COLLISION_TIMEOUT)
+			 || Mathf.Abs(vehicle1.normXOffset) > X_OFFSET_THRESHOLD && Mathf.Abs(vehicle2.normXOffset) > X_OFFSET_THRESHOLD)
 		{
 			return;
 		}
@@ -384,7 +384,7 @@ public class GameController : MonoBehaviour {
 		// An AI car closing on the car ahead at a gap of 0.198 to 0.396 swerves before contact. A
 		// gap of 0.3 with a closing speed of 0.2 gives about 0.67, which is above 0.5 and so
 		// swerves.
-		if (( rearVehicle ).isAI && 
+		if (rearVehicle.isAI && 
 			MathHelper.IsInClosedRange(dist, 0.198f, 0.39600003f) &&
 			(rearVehicle.speed_banded - frontVehicle.speed_banded) / dist > 0.5f)
 		{
@@ -407,9 +407,9 @@ public class GameController : MonoBehaviour {
 			return;
 		}
 
-		Vehicle offsetVehicle = (Mathf.Abs(vehicle1.normXOffset) > VEHICLE_COLLISION_TIMEOUT
+		Vehicle offsetVehicle = (Mathf.Abs(vehicle1.normXOffset) > X_OFFSET_THRESHOLD
 			? vehicle1
-			: (Mathf.Abs(vehicle2.normXOffset) > VEHICLE_COLLISION_TIMEOUT ? vehicle2 : null));
+			: (Mathf.Abs(vehicle2.normXOffset) > X_OFFSET_THRESHOLD ? vehicle2 : null));
 
 		Vehicle noffsetVehicle = (offsetVehicle == vehicle1 ? vehicle2 : vehicle1);
 
@@ -439,7 +439,7 @@ public class GameController : MonoBehaviour {
 		// On a rear-end contact, the rear car is placed exactly 0.198 behind the front car, and
 		// its speed is capped at 0.2 below the front car's.
 		rearVehicle.SetPos(frontVehicle.nodeIndex, frontVehicle.normSegProgress);
-		rearVehicle.Move(-0.198f * (offsetVehicle ? 1 : 1));
+		rearVehicle.Move(-0.198f);
         rearVehicle.speed_banded = Mathf.Min(rearVehicle.speed_banded, frontVehicle.speed_banded - 0.2f);
 		rearVehicle.Impact();
 		rearVehicle.lastCollisionTime = Time.time;
