@@ -18,7 +18,7 @@ public class Pickup : TrackItem
 	{
 		// Skipped once collected or while the parent obstacle is hidden. Only the player is
 		// tested.
-		if ((collected) || (!parentTIO.visible))
+		if (collected || !parentTIO.visible)
 		{
 			return;
 		}
