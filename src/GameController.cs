@@ -24,7 +24,7 @@ public class GameController : MonoBehaviour {
     public const float NOSE_TO_WHEEL				= 0.047f;
     public const float BARRIER_FLASH_FREQ			= 1f;
     public const float TAP_RADIUS					= 10f;
-    public const float X_OFFSET_THRESHOLD		= 0f;
+    public const float X_OFFSET_THRESHOLD			= 0f;
     public const float ASD = 0f;
 
     public static GameController Instance = null;
