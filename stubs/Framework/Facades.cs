@@ -36,7 +36,6 @@ public class AudioFacade : MonoBehaviour
         AudioSource source = new GameObject(name).AddComponent<AudioSource>();
         if (parent) source.transform.parent = parent;
         source.volume = volume;
-        source.loop = loop;
         source.pitch = pitch;
         source.Play();
         return source;

@@ -8,11 +8,10 @@ namespace UnityEngine
 {
     public class Material : Object
     {
-        public Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public Vector2 mainTextureOffset;
         public Vector2 mainTextureScale = new Vector2(1, 1);
 
-        public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
+        public void SetColor(string propertyName, Color color) { }
     }
 
     public class Renderer : Component
@@ -34,16 +33,13 @@ namespace UnityEngine
     {
         public float volume = 1f;
         public float pitch = 1f;
-        public bool loop;
-        public bool isPlaying;
 
         public void Play()
         {
-            isPlaying = true;
             Console.WriteLine("[sound] " + name + (pitch != 1f ? " pitch " + pitch.ToString("0.00") : ""));
         }
 
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
     }
 
     public class GUIStyle
